@@ -1,0 +1,9 @@
+/// <summary>
+/// Values start at 1, so default zero matches no provider.
+/// </summary>
+public enum AN_SoomlaSocialProvider {
+FACEBOOK = 1,
+TWITTER = 2,
+GOOGLE = 3,
+INSTAGRAM = 4,
+}
