@@ -136,8 +136,8 @@ public class Enemy : MonoBehaviour
         FreezeFactor += 0.1f;
         lastHitPos = transform.InverseTransformPoint((Vector3)hitv);
 
-        // Health is an int here and death happens below 0, so Health N takes N+1 hits.
-        if (Health < 0)
+        // Death below 1, as with every other monster, so Health N takes N hits.
+        if (Health < 1)
         {
             CEnemyState = EnemyState.Die;
             ExecuteStates();
