@@ -291,7 +291,7 @@ public class Scene
     {
         var p = Engine.Prefab("Boss");
         p.AddComponent<AudioSource>();
-        p.AddComponent<BoxCollider>().size = new Vector3(2, 3, 1);
+        p.AddComponent<BoxCollider>().size = new Vector3(1.2f, 1.6f, 0.6f);
         var boss = p.AddComponent<BossGhost>();
         boss.MonsterAnimator = p.AddComponent<Animator>();
         boss.MonsterAnimatorBase = p.AddComponent<Animator>();

@@ -306,9 +306,8 @@ public class GameController : MonoBehaviour {
     {
         var EnemiesArray = FindObjectsOfType<Monster>().ToList();
         EnemiesArray.ForEach(a => { a.Kill(); });
-        // Counters are reset directly because Kill may not remove monsters from the spawner lists
-        // synchronously.
-        EnemySpawner.Instance.CurrentEnemyCount = 0;
+        // The list is cleared at once; the count drops as each monster's OnDestroy runs at the end
+        // of the frame.
         EnemySpawner.Instance.Enemies.Clear();
     }
 
