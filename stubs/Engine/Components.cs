@@ -32,7 +32,7 @@ namespace UnityEngine
                 int axis = 0;
                 for (int i = 0; i < 3; i++)
                 {
-                    float oi = Get(o, i), di = Get(d, i), lo = Get(box.center, i) - Get(box.size, i) / 2, hi = lo + Get(box.size, i);
+                    float oi = Get(o, i), di = Get(d, i), lo = -Get(box.size, i) / 2, hi = lo + Get(box.size, i);
                     if (Math.Abs(di) < 1e-9f)
                     {
                         if (oi < lo || oi > hi)
@@ -72,7 +72,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
     }
 

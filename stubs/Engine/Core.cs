@@ -134,11 +134,6 @@ namespace UnityEngine
             return components.OfType<T>().FirstOrDefault();
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return Engine.Tree(this).SelectMany(g => g.components).OfType<T>().ToArray();
-        }
-
         public void SetActive(bool value)
         {
             if (value == active)
@@ -175,8 +170,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get; private set; }
-
-        public int childCount => children.Count;
 
         public Vector3 position
         {
@@ -286,11 +279,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
-        }
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            gameObject.SendMessage(methodName, value);
         }
     }
 
