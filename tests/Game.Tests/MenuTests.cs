@@ -65,5 +65,9 @@ public class MenuTests : Play
         Engine.Run(0.5f);
         Assert.Equal(new[] { false, false, true }, UI.AboutPanelGroups.Select(p => p.activeSelf));
         Assert.Equal(1f, UI.AboutPanelGroups[2].GetComponent<CanvasGroup>().alpha);
+        Click("OnAboutToggleChanged", "AboutToggle2");
+        Engine.Run(0.5f);
+        Assert.True(UI.AboutPanelGroups[2].activeSelf);
+        Assert.Equal(2, Count("[event] SettingStateChanged Page View 2"));
     }
 }

@@ -45,4 +45,18 @@ public class NetworkTests : Play
         Assert.Equal("?", UI.RankText.text);
         Assert.False(FB.IsLoggedIn);
     }
+
+    [Fact]
+    public void AScoreThatCannotBePostedLeavesTheRankUnknown()
+    {
+        Launch(serviceUp: true);
+        Until(() => UI.FBLoginButton.activeSelf);
+        Click("Login");
+        Service.Stop();
+        StartGame();
+        BurnACountess();
+        Key(KeyCode.K);
+        Until(() => Output.ToString().Contains("Score not posted"));
+        Assert.Equal("?", UI.RankText.text);
+    }
 }
