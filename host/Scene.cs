@@ -43,6 +43,13 @@ public class Scene
         Head.Pitch = pitch;
     }
 
+    // The yaw and pitch that turn the head toward a point.
+    public (float yaw, float pitch) Aim(Vector3 target)
+    {
+        var d = target - Head.transform.position;
+        return (Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, Mathf.Atan2(d.y, (float)Math.Sqrt(d.x * d.x + d.z * d.z)) * Mathf.Rad2Deg);
+    }
+
     // What the screen shows: buttons, texts, images and panels, and the objects one can aim at.
     public string Show()
     {
@@ -60,10 +67,9 @@ public class Scene
                 lines.Add("[panel] " + name);
             else if (c is BoxCollider box && box.enabled)
             {
-                var d = box.transform.position - Head.transform.position;
-                var flat = (float)Math.Sqrt(d.x * d.x + d.z * d.z);
+                var (yaw, pitch) = Aim(box.transform.position);
                 lines.Add(string.Format(CultureInfo.InvariantCulture, "[{0}] {1}: look {2:F0} {3:F0}, {4:F1} m", c.tag, name,
-                    Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, Mathf.Atan2(d.y, flat) * Mathf.Rad2Deg, d.magnitude));
+                    yaw, pitch, Vector3.Distance(box.transform.position, Head.transform.position)));
             }
         }
         return string.Join(Environment.NewLine, lines);

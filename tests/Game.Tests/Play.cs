@@ -103,8 +103,8 @@ public abstract class Play : IDisposable
 
     protected void AimAt(Component target)
     {
-        var d = target.transform.position - Scene.Head.transform.position;
-        Scene.Look(Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, Mathf.Atan2(d.y, (float)Math.Sqrt(d.x * d.x + d.z * d.z)) * Mathf.Rad2Deg);
+        var (yaw, pitch) = Scene.Aim(target.transform.position);
+        Scene.Look(yaw, pitch);
         Engine.Step();
     }
 
