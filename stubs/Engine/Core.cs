@@ -148,9 +148,7 @@ namespace UnityEngine
             }
             else if (!Engine.loading && InScene)
             {
-                foreach (var c in Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToList())
-                    if (!c.awoken)
-                        Engine.Wake(c);
+                Engine.WakeActive(Engine.Tree(this));
             }
         }
 
@@ -429,9 +427,7 @@ namespace UnityEngine
             {
                 loading = false;
             }
-            foreach (var c in SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToList())
-                if (!c.awoken)
-                    Wake(c);
+            WakeActive(SceneObjects());
         }
 
         // A GameObject kept outside the scene, to be copied with Instantiate.
@@ -536,6 +532,14 @@ namespace UnityEngine
             return !b.destroyed && b.awoken && b.isActiveAndEnabled && b.gameObject.InScene;
         }
 
+        // Wakes the components not yet woken of the objects that are active.
+        internal static void WakeActive(IEnumerable<GameObject> objects)
+        {
+            foreach (var c in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToList())
+                if (!c.awoken)
+                    Wake(c);
+        }
+
         internal static void Wake(Component c)
         {
             c.awoken = true;
@@ -637,9 +641,8 @@ namespace UnityEngine
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (f.IsPublic || f.IsDefined(typeof(SerializeField)))
                             f.SetValue(pair.Value, Remap(f.GetValue(pair.Key), map));
-            if (!loading && copy.activeInHierarchy)
-                foreach (var c in Tree(copy).Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToList())
-                    Wake(c);
+            if (!loading)
+                WakeActive(Tree(copy));
             return (T)map[original];
         }
 
