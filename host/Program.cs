@@ -27,6 +27,8 @@ public static class Program
         }) { IsBackground = true }.Start();
 
         var clock = Stopwatch.StartNew();
+        // The first frame runs every Start, so the first command meets the started scene.
+        Engine.Step();
         float waitUntil = 0;
         while (Time.unscaledTime < waitUntil || !lines.IsCompleted)
         {

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A bonus that a monster drops. The beam pulls it: DistFactor grows while it is held, the item
-/// moves from where it dropped toward the player in proportion, and at 1 the player takes it.
+/// moves from where it dropped toward the player in proportion, and at 1, at arm's length in
+/// front of the head where the gaze still hits it, the player takes it.
 /// </summary>
 public class BonusItem : MonoBehaviour
 {
@@ -16,6 +17,7 @@ public class BonusItem : MonoBehaviour
 
     public BonusType CBonusType;
     public float DistFactor;
+    private const float ArmLength = 0.6f;
     private Vector3 dropPosition;
     private Transform VRCamT;
 
@@ -32,7 +34,8 @@ public class BonusItem : MonoBehaviour
 
     void Update()
     {
-        transform.position = Vector3.Lerp(dropPosition, VRCamT.position, DistFactor);
+        Vector3 armsLength = VRCamT.position + (dropPosition - VRCamT.position).normalized * ArmLength;
+        transform.position = Vector3.Lerp(dropPosition, armsLength, DistFactor);
         if (DistFactor >= 1)
         {
             GameController.Instance.ConsumeBonus(this);

@@ -40,6 +40,17 @@ public class BonusTests : Play
     }
 
     [Fact]
+    public void ABonusPulledInFrontOfAMonsterIsStillTaken()
+    {
+        var claw = Object.FindObjectOfType<Enemy>();
+        claw.transform.position = new Vector3(0, 1.5f, 1.5f);
+        var bonus = Drop(BonusItem.BonusType.HealthBonus, new Vector3(0, 1.5f, 1));
+        Burn(bonus, () => bonus == null);
+        Assert.Equal(1, Game.SessionBonusesTotal);
+        Assert.Equal(5, claw.Health);
+    }
+
+    [Fact]
     public void HealthHealsFifteenUpToTheMaximum()
     {
         Game.PlayerHealth = 50;

@@ -53,6 +53,10 @@ public class MenuTests : Play
         Engine.Run(0.5f);
         Assert.Equal(new[] { false, true, false }, UI.AboutPanelGroups.Select(p => p.activeSelf));
         Assert.Equal(1, Count("[event] SettingStateChanged Page View 1"));
+        Click("OnAboutToggleChanged", "AboutToggle0");
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { true, false, false }, UI.AboutPanelGroups.Select(p => p.activeSelf));
+        Click("SelectAboutToggleNext");
         Key(KeyCode.N);
         Key(KeyCode.N);
         Engine.Run(0.5f);
