@@ -317,10 +317,10 @@ public class UIController : MonoBehaviour {
 
 		public void AboutPanelSetActiveGroup ()
 		{
+			AboutPanelActiveToggle = AboutPanelToggles [AboutPanelCurrentToggle];
 			// Fades out the page being left before showing the new one. If the new page is still
 			// active, for example mid-fade, its fade is stopped and it is replayed instead of
 			// being activated again.
-			AboutPanelActiveToggle = AboutPanelToggles [AboutPanelCurrentToggle];
 			AboutPanelGroups [AboutPanelPreviousToggle].GetComponent<Animation> ().Play ("Fade_fast");
 			if (AboutPanelGroups [AboutPanelCurrentToggle].activeSelf) {
 				AboutPanelGroups [AboutPanelCurrentToggle].GetComponent<Animation> ().Stop ("Fade_fast");
