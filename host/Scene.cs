@@ -12,6 +12,9 @@ using Object = UnityEngine.Object;
 
 public class Scene
 {
+    // The layer of what the weapon's ray can hit: monsters, their hands and bonuses.
+    private const int TargetLayer = 9;
+
     public readonly Dictionary<GameObject, (MonoBehaviour target, string method)> Buttons = new Dictionary<GameObject, (MonoBehaviour, string)>();
     public VRCamera Head;
 
@@ -252,6 +255,7 @@ public class Scene
             });
         var claw = Make("Clawmob", null, new Vector3(4, 1.5f, 12));
         claw.tag = "enemy";
+        claw.layer = TargetLayer;
         claw.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 0.5f);
         var enemy = claw.AddComponent<Enemy>();
         enemy.Health = 5;
@@ -268,6 +272,7 @@ public class Scene
     {
         var p = Engine.Prefab("Bonus");
         p.tag = "bonus";
+        p.layer = TargetLayer;
         p.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
         p.AddComponent<BonusItem>();
         return p;
@@ -277,6 +282,7 @@ public class Scene
     {
         var p = Engine.Prefab("Countess");
         p.tag = "enemy";
+        p.layer = TargetLayer;
         p.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
         var ghost = p.AddComponent<FastGhost>();
         ghost.MonsterAnimator = p.AddComponent<Animator>();
@@ -296,6 +302,7 @@ public class Scene
     private static GameObject BossPrefab(GameObject hand, GameObject bonus)
     {
         var p = Engine.Prefab("Boss");
+        p.layer = TargetLayer;
         p.AddComponent<AudioSource>();
         p.AddComponent<BoxCollider>().size = new Vector3(1.2f, 1.6f, 0.6f);
         var boss = p.AddComponent<BossGhost>();
@@ -320,6 +327,7 @@ public class Scene
     private static GameObject HandPrefab(GameObject bonus)
     {
         var p = Engine.Prefab("BossHand");
+        p.layer = TargetLayer;
         p.AddComponent<AudioSource>();
         p.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
         var hand = p.AddComponent<BossHand>();

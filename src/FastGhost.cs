@@ -148,8 +148,8 @@ public class FastGhost : Monster
             MonsterAnimator.ResetTrigger("dodgeleft");
             MonsterAnimator.ResetTrigger("dodgeright");
 
-            // A hit during a dodge moves the cooldown forward but does not restart the dodge.
-            if (CMonsterState != MonsterState.Dodge)
+            // A hit during a dodge or an attack moves the cooldown forward but starts no dodge.
+            if (CMonsterState != MonsterState.Dodge && CMonsterState != MonsterState.Attack)
             {
                 ChangeState(MonsterState.Dodge);
             }
@@ -238,8 +238,8 @@ public class FastGhost : Monster
         transform.position = new Vector3(DropAnimationCurveX.Evaluate(Time.time-EvalTimer),
                     DropAnimationCurveY.Evaluate(Time.time - EvalTimer), DropAnimationCurveZ.Evaluate(Time.time - EvalTimer));
 
-        // After 2 s it returns to MovePosition, even if the ghost has died.
-        if (Time.time > EvalTimer + 2)
+        // After 2 s a living ghost returns to MovePosition; a dead one stays where it landed.
+        if (Time.time > EvalTimer + 2 && CMonsterState != MonsterState.Die)
         {
             CurrentMoveState = MovePosition;
         }

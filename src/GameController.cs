@@ -207,6 +207,8 @@ public class GameController : MonoBehaviour {
         UIController.Instance.UpdateHPBar();
         UIController.Instance.BonusDamage.SetActive(false);
         UIController.Instance.BonusScore.SetActive(false);
+        if (DamageBonusActive)
+            WeaponController.Instance.SetAttackGlowTexture(true);
         DamageBonusActive = false;
         ScoreX2BonusActive = false;
         DamageFactor = DamageBase;

@@ -267,6 +267,7 @@ public class UIController : MonoBehaviour {
 			GameController.Instance.StartNewGame ();
 			CacheState = GameController.GameState.Game;
 			EnemySpawner.Instance.RestartSpawner ();
+			GameSessionStartTime = Time.time;
 			ActivateShutter ();
 		}
 
@@ -552,7 +553,8 @@ public class UIController : MonoBehaviour {
 				session_params [1] = "Score&Time";
 				session_params [2] = GameController.Instance.GameSessionScore.ToString ();
 				// The session length comes from GameSessionStartTime, which OnStartButtonClick
-				// sets. It is measured in scaled time, so time spent paused does not count.
+				// and OnRestartButtonClick set. It is measured in scaled time, so time spent paused
+				// does not count.
 				session_params [3] = (Time.time - GameSessionStartTime).ToString ();
 				FibrumAPIEvents.Instance.SendCustomEvent (FDPCustomEvent.EventType.PopupOpened, session_params, string.Empty);
 				string[] b = new string[10];

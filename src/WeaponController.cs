@@ -129,7 +129,7 @@ public class WeaponController : MonoBehaviour
 
 		RaycastHit hit;
 
-		if (Physics.Raycast (transform.position, direction, out hit, layerMask))
+		if (Physics.Raycast (transform.position, direction, out hit, Mathf.Infinity, layerMask))
 		{
 			GameObject go = hit.collider.gameObject;
 
@@ -151,6 +151,7 @@ public class WeaponController : MonoBehaviour
 					LineRAdd.enabled = false;
 				}
 
+				aSource.Pause();
 				BlockMonsterAttack = null;
 				lastEnemy = null;
 				return;
@@ -191,7 +192,7 @@ public class WeaponController : MonoBehaviour
 			}
 			if (lastEnemy.tag == "enemy")
 			{
-				lastEnemy.SendMessage("TakeDamage", hit.point);
+				lastEnemy.SendMessage("TakeDamage", Pos2);
 			}
 
 			// Flashes at most once every 0.3 s. Range is half the intensity, so an intensity of
@@ -239,7 +240,7 @@ public class WeaponController : MonoBehaviour
 			}
 			AttackGlow.gameObject.SetActive(true);
 			
-			if (HitParticleFX.activeSelf == false)
+			if (HitParticleFX.activeSelf == false && lastEnemy.tag != "bonus")
 			{
 				HitParticleFX.SetActive(true);
 			}
@@ -299,7 +300,7 @@ public class WeaponController : MonoBehaviour
 		{
 			// Both ends are reset together, so the next lock starts without easing from a stale
 			// point.
-			Pos1 = Pos2 = transform.forward.normalized * 10;
+			Pos1 = Pos2 = transform.position + transform.forward.normalized * 10;
 
 			if(HitParticleFX.activeSelf)
 			{

@@ -18,12 +18,13 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // The nearest enabled box collider of an active object that the ray enters.
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
+        // The nearest enabled box collider of an active object on a layer of the mask that the ray
+        // enters.
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default(RaycastHit);
             var dir = direction.normalized;
-            foreach (var box in Object.FindObjectsOfType<BoxCollider>().Where(b => b.enabled))
+            foreach (var box in Object.FindObjectsOfType<BoxCollider>().Where(b => b.enabled && (layerMask & (1 << b.gameObject.layer)) != 0))
             {
                 var t = box.transform;
                 var o = t.InverseTransformPoint(origin);

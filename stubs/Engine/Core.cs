@@ -85,6 +85,7 @@ namespace UnityEngine
         internal bool prefab;
         private bool active = true;
         public string tag = "Untagged";
+        public int layer;
 
         public GameObject(string name = "GameObject")
         {
@@ -648,7 +649,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name) { tag = source.tag };
+            var go = new GameObject(source.name) { tag = source.tag, layer = source.layer };
             go.SetActive(source.activeSelf);
             go.transform.SetParent(parent, false);
             go.transform.localPosition = source.transform.localPosition;

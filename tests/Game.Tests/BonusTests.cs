@@ -101,5 +101,8 @@ public class BonusTests : Play
         Engine.Run(1.5f);
         Assert.Equal(10, near.transform.position.z, 0);
         Assert.Equal(2, Game.SessionCountessKills);
+        Engine.Run(1.3f);
+        Assert.Equal(10, near.transform.position.z, 0);
+        Assert.Equal(Monster.MonsterState.Die, near.CMonsterState);
     }
 }

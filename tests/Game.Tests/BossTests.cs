@@ -43,6 +43,18 @@ public class BossTests : Play
     }
 
     [Fact]
+    public void TheBeamFallsSilentWhenTheGazeLeavesATargetForTheUntaggedBoss()
+    {
+        var ghost = Spawn<FastGhost>(new Vector3(-4, 1.5f, 6));
+        var beam = WeaponController.Instance.GetComponent<AudioSource>();
+        AimAt(ghost);
+        Assert.True(beam.isPlaying);
+        AimAt(boss);
+        Assert.Null(WeaponController.Instance.lastEnemy);
+        Assert.False(beam.isPlaying);
+    }
+
+    [Fact]
     public void HandsLeftAloneStrikeThePlayerAndTheBossLeaves()
     {
         Until(() => boss.Exit, 60);

@@ -78,6 +78,21 @@ public class RulesTests : Play
     }
 
     [Fact]
+    public void TheBeamLooksThroughWhatIsNotOnTheTargetLayer()
+    {
+        Launch();
+        StartGame();
+        EnemySpawner.Instance.StopSpawn();
+        var ghost = Spawn<FastGhost>(new Vector3(0, 1.5f, 8));
+        var wall = new GameObject("Wall");
+        wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 0.2f);
+        wall.transform.position = new Vector3(0, 1.5f, 4);
+        AimAt(ghost);
+        Assert.Equal(ghost.gameObject, WeaponController.Instance.lastEnemy);
+        Assert.Equal(Monster.MonsterState.Dodge, ghost.CMonsterState);
+    }
+
+    [Fact]
     public void AHitCountessDodgesAwayFromTheHitThenComesOnAgain()
     {
         Launch();
