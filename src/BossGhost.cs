@@ -46,13 +46,13 @@ public class BossGhost : Monster
             go.transform.position = transform.position;
             go.transform.rotation = Quaternion.identity;
             go.transform.localScale = Vector3.one;
-            go.GetComponent<BossHand>().TargetTransform = gameObject.transform;
+            go.GetComponent<BossHand>().TargetTransform = transform;
             ListHands.Add(go);
             ListShooted.Add(false);
         }
         // The hand count shown on the boss is set once at spawn and is not updated as hands are
         // used.
-        gameObject.transform.Find("boss@idle/health_1/handsnum").GetComponent<TextMesh>().text = HandsCount.ToString();
+        transform.Find("boss@idle/health_1/handsnum").GetComponent<TextMesh>().text = HandsCount.ToString();
     }
 
     void OnDestroy()
@@ -116,7 +116,7 @@ public class BossGhost : Monster
                 float randomOffset = Random.Range(2f, 6f);
                 // Dodges away from the side that was hit: a hit on local negative x moves the boss
                 // along its right.
-                targetMovementPos = new Vector3(transform.position.x, transform.position.y, transform.position.z) + (lastHitPos.x<0? transform.right * randomOffset: -transform.right * randomOffset) + transform.up * Random.Range(-1f, 1f);
+                targetMovementPos = transform.position + (lastHitPos.x<0? transform.right * randomOffset: -transform.right * randomOffset) + transform.up * Random.Range(-1f, 1f);
                 float time = 0.6f;
                 // Each curve runs on absolute Time.time from now to now+0.6s, so it must be
                 // sampled with Time.time, not elapsed time.
@@ -141,7 +141,7 @@ public class BossGhost : Monster
                 CurrentMoveState = MoveStateEmpty;
                 gameObject.GetComponent<BoxCollider>().enabled = false;
                 // Range(0, 2) with ints returns 0 or 1, giving a 50% chance of dropping a bonus.
-                int random = (Random.Range(0, 2));
+                int random = Random.Range(0, 2);
                 if (random > 0)
                     Instantiate(BonusPrefab, transform.position, Quaternion.identity);
                 // Boss kills are counted under the witch kill counter.
@@ -298,7 +298,7 @@ public class BossGhost : Monster
 
     public override void AttackPlayer()
     {
-        GameController.Instance.TakeDamage( (int)DamageAmount, transform.position , VRCamT);
+        GameController.Instance.TakeDamage(DamageAmount, transform.position , VRCamT);
     }
 
     public override void MoveSideways() { }

@@ -167,7 +167,7 @@ public class BossHand : Monster
 
                 // Counter text is HandsCount - (HandIndex + 1): with 5 hands, killing index 1
                 // shows 3. It assumes hands are removed in index order.
-                TargetTransform.gameObject.transform.Find("boss@idle/health_1/handsnum")
+                TargetTransform.Find("boss@idle/health_1/handsnum")
                     .GetComponent<TextMesh>().text = (TargetTransform.gameObject
                                                          .GetComponent<BossGhost>().HandsCount - (HandIndex + 1)).ToString();
                 // ListShooted is indexed by HandIndex, so HandIndex must be below that list's
@@ -180,7 +180,7 @@ public class BossHand : Monster
                 }
 
                 // Random.Range(0, 2) on ints returns 0 or 1, so a bonus drops half the time.
-                int bonusRate = (Random.Range(0, 2));
+                int bonusRate = Random.Range(0, 2);
                 if (bonusRate > 0)
                 {
                     Instantiate(BonusPrefab, transform.position, Quaternion.identity);
@@ -330,7 +330,7 @@ public class BossHand : Monster
         TargetTransform.gameObject.GetComponent<BossGhost>().SetBehaviour(Behaviour.Floating);
         GameController.Instance.TakeDamage(DamageAmount, transform.forward, VRCamT.GetChild(0));
         AudioSource.PlayClipAtPoint(AudioBank.Instance.GetAudioClip(AudioBank.Instance.PlayerSounds.ClipsPlayerHits), transform.position);
-        TargetTransform.gameObject.transform.Find("boss@idle/health_1/handsnum").GetComponent<TextMesh>()
+        TargetTransform.Find("boss@idle/health_1/handsnum").GetComponent<TextMesh>()
             .text = (TargetTransform.gameObject.GetComponent<BossGhost>().HandsCount-(HandIndex+1)).ToString();
         Debug.Log(HandIndex);
         // The one-second delay lets the hit sound and the boss trigger play. No collider is

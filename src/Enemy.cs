@@ -55,7 +55,7 @@ public class Enemy : MonoBehaviour
         CMonsterType = MonsterType.Fast;
         CEnemyState = EnemyState.Move;
         // Requires a VRCamera in the scene; without one this throws.
-        VRCamT = FindObjectOfType<VRCamera>().gameObject.transform;
+        VRCamT = FindObjectOfType<VRCamera>().transform;
         // ExecuteStates sets CurrentState; Update calls it unguarded, so Start must run first.
         ExecuteStates();
     }
@@ -93,9 +93,7 @@ public class Enemy : MonoBehaviour
 
                 // A hit on the local left (x < 0) sends the enemy right, away from the hit, by 2–6
                 // units, with up to ±1 unit of vertical jitter.
-                targetPos = new Vector3(transform.position.x,
-                    transform.position.y,
-                    transform.position.z) +
+                targetPos = transform.position +
                     (lastHitPos.x < 0 ? transform.right * magn :
                                         -transform.right * magn)+
                                         transform.up * Random.Range(-1.0f,1.0f);
@@ -221,11 +219,11 @@ public class Enemy : MonoBehaviour
 
         if (VRCamT != null)
         {
-            var localc = ((VRCamT).transform.position - transform.position);
+            var localc = VRCamT.position - transform.position;
             // Keeping only the vertical part of the offset means LookAt aims along the enemy's own
             // vertical line; the enemy tilts up or down but does not turn horizontally.
             localc.x = localc.z = 0;
-            transform.LookAt((VRCamT).transform.position - localc);
+            transform.LookAt(VRCamT.position - localc);
         }
     }
 }

@@ -63,9 +63,7 @@ public class FastGhost : Monster
                 MonsterAnimator.ResetTrigger("dodgecomplete");
                 var tmpVal = Random.Range(2.0f, 3.0f);
 
-                targetMovementPos = new Vector3(transform.position.x,
-                transform.position.y,
-                transform.position.z) +
+                targetMovementPos = transform.position +
                 (lastHitPos.x < 0 ? transform.right * tmpVal :
                                     -transform.right * tmpVal) +
                                     transform.up * Random.Range(-0.1f, 0.1f);
@@ -107,7 +105,7 @@ public class FastGhost : Monster
                 GetComponent<BoxCollider>().enabled = false;
 
                 // Gives 0 or 1, so a bonus drops with a 50% chance.
-                int bonusRate = (Random.Range(0, 2));
+                int bonusRate = Random.Range(0, 2);
                 if (bonusRate > 0)
                 {
                     Instantiate(BonusPrefab, transform.position, Quaternion.identity);

@@ -63,7 +63,7 @@ public class GameController : MonoBehaviour {
    
     void Awake()
     {
-        Instance = gameObject.GetComponent<GameController>();
+        Instance = this;
 
         if (PlayerPrefs.HasKey("highscore"))
         {

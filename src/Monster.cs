@@ -46,7 +46,7 @@ public abstract class Monster : MonoBehaviour
     protected void Start()
     {
         blockMovement = false;
-        VRCamT = FindObjectOfType<VRCamera>().gameObject.transform;
+        VRCamT = FindObjectOfType<VRCamera>().transform;
         // ChangeState runs before MaxHealth is captured, so subclasses must not rely on MaxHealth
         // when entering Move.
         ChangeState(MonsterState.Move);

@@ -147,7 +147,7 @@ public class UIController : MonoBehaviour {
 		// Use this for initialization
 		void Start ()
 		{
-			Instance = gameObject.GetComponent<UIController> ();
+			Instance = this;
             // en-US normally groups thousands with a comma. Replacing the separator makes "N0"
             // format 1234567 as "1.234.567".
             nfi.NumberGroupSeparator = ".";
@@ -489,7 +489,7 @@ public class UIController : MonoBehaviour {
 		public void UpdateHPBar ()
 		{
 			// Clamped so that negative health or overheal stays within the 0–1 fill range.
-			HpBarImage.fillAmount = Mathf.Clamp ((float)GameController.Instance.PlayerHealth / (float)GameController.Instance.maxHealth, 0f, 1f);
+			HpBarImage.fillAmount = Mathf.Clamp ((float)GameController.Instance.PlayerHealth / GameController.Instance.maxHealth, 0f, 1f);
 		}
 
 		public void UpdateHighscoreText ()

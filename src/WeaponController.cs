@@ -63,7 +63,7 @@ public class WeaponController : MonoBehaviour
 	
 	private void Start ()
 	{
-		Instance = GetComponent<WeaponController>();
+		Instance = this;
 		aSource = GetComponent<AudioSource>();
 		// All four vertex arrays and both line renderers use LRBaseLength, because the loops below
 		// index each of them up to LRBaseLength - 1.
@@ -96,7 +96,7 @@ public class WeaponController : MonoBehaviour
 		}
 		if(HitParticleFX != null)
 		{
-			HitParticleFX.gameObject.SetActive(false);
+			HitParticleFX.SetActive(false);
 		}
 	}
 	void Update ()
@@ -263,12 +263,12 @@ public class WeaponController : MonoBehaviour
 			{
 				// The spiral turns at 20 rad/s, with neighbouring vertices 0.3 rad apart. The
 				// offset uses world X and Y only.
-				var alphaStepX = Mathf.Cos((((float)i)*0.3f) - (Time.time * 20));
-				var alphaStepY = Mathf.Sin((((float)i)*0.3f) - (Time.time * 20));
+				var alphaStepX = Mathf.Cos((i*0.3f) - (Time.time * 20));
+				var alphaStepY = Mathf.Sin((i*0.3f) - (Time.time * 20));
 				
 				var hitDelta = Pos1 - BeamStart.position;
 
-				var alphaLerp = Mathf.Cos(((float)i)*0.01f);
+				var alphaLerp = Mathf.Cos(i*0.01f);
 				var circleVal = 0.1f;
 				var circleAddVal = 0.02f;
 
