@@ -194,14 +194,14 @@ public class BossGhost : Monster
         Debug.Log("<color=red>Boss: </color>Last Hand");
         // The boss becomes attackable, via the "enemy" tag, only when every hand has been marked
         // as shot.
-        bool a = true;
+        bool allShot = true;
         foreach (var s in ListShooted)
         {
             if (!s)
-                a = false;
+                allShot = false;
         }
 
-        if (a)
+        if (allShot)
         {
             Debug.Log("<color=red>Boss: </color>All hands shooted, enable to attack");
             gameObject.tag = "enemy";

@@ -219,11 +219,11 @@ public class Enemy : MonoBehaviour
 
         if (VRCamT != null)
         {
-            var localc = VRCamT.position - transform.position;
+            var toCamera = VRCamT.position - transform.position;
             // Keeping only the vertical part of the offset means LookAt aims along the enemy's own
             // vertical line; the enemy tilts up or down but does not turn horizontally.
-            localc.x = localc.z = 0;
-            transform.LookAt(VRCamT.position - localc);
+            toCamera.x = toCamera.z = 0;
+            transform.LookAt(VRCamT.position - toCamera);
         }
     }
 }

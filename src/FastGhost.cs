@@ -61,11 +61,11 @@ public class FastGhost : Monster
                 // This clears any leftover completion trigger so the new dodge animation is not
                 // ended at once.
                 MonsterAnimator.ResetTrigger("dodgecomplete");
-                var tmpVal = Random.Range(2.0f, 3.0f);
+                var randomOffset = Random.Range(2.0f, 3.0f);
 
                 targetMovementPos = transform.position +
-                (lastHitPos.x < 0 ? transform.right * tmpVal :
-                                    -transform.right * tmpVal) +
+                (lastHitPos.x < 0 ? transform.right * randomOffset :
+                                    -transform.right * randomOffset) +
                                     transform.up * Random.Range(-0.1f, 0.1f);
 
                 if(lastHitPos.x < 0)

@@ -306,8 +306,8 @@ public class GameController : MonoBehaviour {
     //Убийство всех противников по требованию
     public void KillAllMonsters()
     {
-        var EnemiesArray = FindObjectsOfType<Monster>().ToList();
-        EnemiesArray.ForEach(a => { a.Kill(); });
+        var monsters = FindObjectsOfType<Monster>().ToList();
+        monsters.ForEach(a => { a.Kill(); });
         // The list is cleared at once; the count drops as each monster's OnDestroy runs at the end
         // of the frame.
         EnemySpawner.Instance.Enemies.Clear();

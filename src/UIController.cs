@@ -557,12 +557,12 @@ public class UIController : MonoBehaviour {
 				// does not count.
 				session_params [3] = (Time.time - GameSessionStartTime).ToString ();
 				FibrumAPIEvents.Instance.SendCustomEvent (FDPCustomEvent.EventType.PopupOpened, session_params, string.Empty);
-				string[] b = new string[10];
-				b [0] = "Scores2";
-				b [1] = "Bonuses&Kills";
-				b [2] = GameController.Instance.SessionBonusesTotal.ToString ();
-				b [3] = GameController.Instance.SessionWitchKills + "," + GameController.Instance.SessionBlacksmithKills + "," + GameController.Instance.SessionCountessKills + "," + GameController.Instance.SessionMartyrKills;
-				FibrumAPIEvents.Instance.SendCustomEvent (FDPCustomEvent.EventType.PopupViewed, b, string.Empty);
+				string[] results_params = new string[10];
+				results_params [0] = "Scores2";
+				results_params [1] = "Bonuses&Kills";
+				results_params [2] = GameController.Instance.SessionBonusesTotal.ToString ();
+				results_params [3] = GameController.Instance.SessionWitchKills + "," + GameController.Instance.SessionBlacksmithKills + "," + GameController.Instance.SessionCountessKills + "," + GameController.Instance.SessionMartyrKills;
+				FibrumAPIEvents.Instance.SendCustomEvent (FDPCustomEvent.EventType.PopupViewed, results_params, string.Empty);
 			}
 			MainMenuBasePanel.SetActive (state == GameController.GameState.MainMenu);
 			MainMenuAboutPanel.SetActive (state == GameController.GameState.MainMenu);

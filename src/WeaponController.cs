@@ -288,12 +288,12 @@ public class WeaponController : MonoBehaviour
 			{
 				// The blend weight is 1 at the first vertex and 1/LRBaseLength at the last, so the
 				// beam leaves along forward and bends onto the target.
-				var tmpLerpvar = Vector3.Slerp(arrVertexTargetDirPos[i], arrVertexForwardDirPos[i], ((float)LRBaseLength-i)/LRBaseLength);
-				var tmpLerpAddvar = Vector3.Slerp(arrAddVertexTargetDirPos[i], arrAddVertexForwardDirPos[i], ((float)LRBaseLength-i)/LRBaseLength);
+				var baseVertex = Vector3.Slerp(arrVertexTargetDirPos[i], arrVertexForwardDirPos[i], ((float)LRBaseLength-i)/LRBaseLength);
+				var addVertex = Vector3.Slerp(arrAddVertexTargetDirPos[i], arrAddVertexForwardDirPos[i], ((float)LRBaseLength-i)/LRBaseLength);
 
-				LineRBase.SetPosition(i, tmpLerpvar);
+				LineRBase.SetPosition(i, baseVertex);
 				
-				LineRAdd.SetPosition(i, tmpLerpAddvar);
+				LineRAdd.SetPosition(i, addVertex);
 			}
 		}
 		else
