@@ -205,7 +205,6 @@ public class WeaponController : MonoBehaviour
 				WLight.intensity = UnityEngine.Random.Range(1.0f, 2.0f);
 				WLight.range = WLight.intensity * 0.5f;
 				
-				var fireDir = hit.point - PlasmaGunTransform.position;
 				var fireLen = UnityEngine.Random.Range(0.3f, 0.6f);
 			}
 			
@@ -217,7 +216,7 @@ public class WeaponController : MonoBehaviour
 				
 				// The lock survives ray misses until the target is more than 20 degrees off the
 				// aim.
-				if (Vector3.Angle(direction.normalized, (lastEnemy.transform.position - transform.position).normalized) > 20)
+				if (Angle > 20)
 				{
 					lastEnemy = null;
 				}
