@@ -50,8 +50,7 @@ namespace UnityEngine
                 }
                 if (near < 0 || near > far || near > maxDistance || (hitInfo.collider != null && near >= hitInfo.distance))
                     continue;
-                var localNormal = Vector3.zero;
-                localNormal = Set(localNormal, axis, Get(d, axis) > 0 ? -1 : 1);
+                var localNormal = Set(Vector3.zero, axis, Get(d, axis) > 0 ? -1 : 1);
                 hitInfo = new RaycastHit { point = origin + dir * near, distance = near, collider = box, normal = t.TransformDirection(localNormal) };
             }
             return hitInfo.collider != null;

@@ -94,7 +94,7 @@ public abstract class Play : IDisposable
         var spawner = EnemySpawner.Instance;
         var prefab = typeof(T) == typeof(BossGhost) ? spawner.BossGhostPrefab : spawner.FastGhostPrefab;
         var facing = Quaternion.LookRotation(Scene.Head.transform.position - position);
-        var monster = UnityEngine.Object.Instantiate(prefab, position, facing).GetComponent<T>();
+        var monster = Object.Instantiate(prefab, position, facing).GetComponent<T>();
         spawner.Enemies.Add(monster);
         spawner.CurrentEnemyCount++;
         Engine.Step();
